@@ -38,6 +38,17 @@ namespace assist_hlsc {
         private System.Windows.Forms.Timer rfsh_tm;
         private System.ComponentModel.IContainer components;
 
+        public nfs_hls_select()
+        {
+            InitializeComponent();
+            board_seq_list = new byte[256];
+            board_id_list = new byte[256];
+            board_type_list = new byte[256];
+            init_all_ctrl();
+            rfsh_board_list();
+            rfsh_tm.Start();
+        }
+
         /// <summary>
         /// Each controller is built with the language in effect at the time of this call.
         /// </summary>
@@ -53,8 +64,45 @@ namespace assist_hlsc {
             // ↑他に制御モジュールが必要になったら、ここに追加してください。
         }
 
-        public void rfsh_board_list() 
+        /// <summary>
+        /// Lists the boards of every controller in type order (USB 0, NFS 1, PCI 2, PCIE 3, PCI2 4,
+        /// RAM 5). The list is rebuilt only when the number of boards changes, so that a selection
+        /// survives the periodic refresh.
+        /// </summary>
+        public unsafe void rfsh_board_list() 
         {
+            HLSB_TMP_CTRL[] ctrl_list = { usb_ctrl, nfs_ctrl, pci1_ctrl, pcie_ctrl, pci2_ctrl, ram_ctrl };
+            byte[] find_count = new byte[ctrl_list.Length];
+            byte[,] find_id_list = new byte[ctrl_list.Length, 256];
+            int total_cnt = 0;
+
+            fixed (byte* count_ptr = find_count, id_ptr = find_id_list)
+            {
+                for (int type = 0; type < ctrl_list.Length; type++)
+                {
+                    ctrl_list[type].board_chk(count_ptr + type, id_ptr + type * 256);
+                    total_cnt += find_count[type];
+                }
+            }
+            if (total_cnt == board_cnt)
+            {
+                return;
+            }
+
+            board_cnt = (byte)total_cnt;
+            board_sel_list.Items.Clear();
+            int list_index = 0;
+            for (int type = 0; type < ctrl_list.Length; type++)
+            {
+                for (int seq = 0; seq < find_count[type]; seq++)
+                {
+                    board_seq_list[list_index] = (byte)seq;
+                    board_id_list[list_index] = find_id_list[type, seq];
+                    board_type_list[list_index] = (byte)type;
+                    list_index++;
+                    add_board_to_list(find_id_list[type, seq].ToString(), ctrl_list[type]);
+                }
+            }
         }
 
         public void add_board_to_list(string string_in, HLSB_TMP_CTRL hlsb_ctrl)
