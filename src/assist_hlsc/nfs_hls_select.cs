@@ -499,12 +499,14 @@ namespace assist_hlsc {
         {
             set_japanese();
             gui_lang = 0;
+            init_all_ctrl();
         }
 
         private void english_button_CheckedChanged(object sender, EventArgs e)
         {
             set_english();
             gui_lang = 1;
+            init_all_ctrl();
         }
 
         private void board_sel_list_DoubleClick(object sender, EventArgs e)
