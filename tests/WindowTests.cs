@@ -131,6 +131,8 @@ public unsafe class WindowTests : IDisposable {
 		Assert.Equal(new[] { "HLSB-36PCI2 ID6 CHIP1", "HLSB-36PCI2 ID6 CHIP2" }, wins.Select(w => w.Text));
 		Assert.Same(wins[1], wins[0].winparent);
 		Assert.Same(wins[0], wins[1].winparent);
+		// Both chips' controllers have checked the library.
+		Assert.All(wins, w => Assert.StartsWith("DLL 0100", find<Label>(w, "sts_label").Text));
 
 		// Each window writes the DO typed into its grid to its own chip.
 		for (int chip = 0; chip < 2; chip++) {

@@ -215,6 +215,11 @@ namespace assist_hlsc {
                 // selection or state with pci2_ctrl.
                 sub_ctrl_ptr = new HLSB_PCI2_CTRL(gui_lang);
                 sub_ctrl_ptr.sel_chip(2); // サブチップを使用する
+                // The device handle opened above is shared by both chips' controllers; chip 2 takes
+                // the other opening steps itself.
+                sub_ctrl_ptr.set_seq_id((int)temp_board_seqno);
+                sub_ctrl_ptr.chk_envi();
+                sub_ctrl_ptr.strt_net();
                 // The chip 1 window is passed as parent. Its winparent is then pointed back at the
                 // chip 2 window, so the two windows refer to each other.
                 temp_form2 = start_main_window(sub_ctrl_ptr, gui_lang, get_board_sel_num(),
