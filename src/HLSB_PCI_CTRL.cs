@@ -178,8 +178,8 @@ public unsafe class HLSB_PCI_CTRL : HLSB_TMP_CTRL {
 		ushort* dst = (ushort*)all_sa_ctrl;
 		// Reads addresses 0 to 126, which is 64 words, so the buffer must hold 64 ushorts. Only
 		// the last read's result is returned.
-		for(int i2 = 0; i2 < 128; i2 = i2 + 2){
-			err_rtn = PCI_HlsReadWord(dev_hndl, (ushort)(i2), dst);
+		for(int addr_sa = 0; addr_sa < 128; addr_sa = addr_sa + 2){
+			err_rtn = PCI_HlsReadWord(dev_hndl, (ushort)addr_sa, dst);
 			dst = dst + 1;
 		}
 		return err_rtn;

@@ -177,13 +177,13 @@ public class QuestionTests {
 	public void answers_give_one_zero_or_the_default() {
 		var yes = new sel_form("t", "m", "YES", "NO", 5);
 		click(yes, "yes_btn");
-		Assert.Equal(1, yes.result_ptr_ptr);
+		Assert.Equal(1, yes.sel_result);
 		var no = new sel_form("t", "m", "YES", "NO", 5);
 		click(no, "no_btn");
-		Assert.Equal(0, no.result_ptr_ptr);
+		Assert.Equal(0, no.sel_result);
 		var closed = new sel_form("t", "m", "YES", "NO", 5);
 		closed.Shown += (s, e) => closed.Close();
 		closed.ShowDialog();
-		Assert.Equal(5, closed.result_ptr_ptr);
+		Assert.Equal(5, closed.sel_result);
 	}
 }

@@ -207,7 +207,7 @@ namespace assist_hlsc {
                 // Board number 1 or 2 names the chip. Single-chip boards use 0 below, and
                 // load_configue receives this number.
                 temp_form = start_main_window(temp_ctrl_ptr, gui_lang, get_board_sel_num(),
-                    temp_ctrl_ptr.board_name, 1, temp_sel_form.result_ptr_ptr, null);
+                    temp_ctrl_ptr.board_name, 1, temp_sel_form.sel_result, null);
 
                 sub_ctrl_ptr = null;
 
@@ -223,13 +223,13 @@ namespace assist_hlsc {
                 // The chip 1 window is passed as parent. Its winparent is then pointed back at the
                 // chip 2 window, so the two windows refer to each other.
                 temp_form2 = start_main_window(sub_ctrl_ptr, gui_lang, get_board_sel_num(),
-                    temp_ctrl_ptr.board_name, 2, temp_sel_form.result_ptr_ptr, temp_form);
+                    temp_ctrl_ptr.board_name, 2, temp_sel_form.sel_result, temp_form);
                 ((assist_hls_form_ctrl)temp_form).winparent = temp_form2;
             }
             else
             {
                 temp_form = start_main_window(temp_ctrl_ptr, gui_lang, get_board_sel_num(),
-                    temp_ctrl_ptr.board_name, 0, temp_sel_form.result_ptr_ptr, null);
+                    temp_ctrl_ptr.board_name, 0, temp_sel_form.sel_result, null);
             }
             // Set before Close so that Dispose sees a board was opened and leaves the application
             // running for the new windows.
@@ -262,14 +262,14 @@ namespace assist_hlsc {
         }
         public System.Windows.Forms.Form start_main_window(HLSB_TMP_CTRL sel_ctrl,
             uint gui_lang, uint board_id_in, string board_name,
-            uint board_no_in, Int32 result_ptr_ptr, Form parent_in)
+            uint board_no_in, Int32 sel_result, Form parent_in)
         {
             var temp_form = new assist_hls_form_ctrl(sel_ctrl, gui_lang, board_id_in,
                 board_name, board_no_in, parent_in);
             // A dialog result of 1 resets the board, initialises its registers, loads the
             // configuration and reads the current status. Any other value only runs
             // init_all_window.
-            if (result_ptr_ptr == 1)
+            if (sel_result == 1)
             {
                 sel_ctrl.rst_board();
                 sel_ctrl.init_reg();

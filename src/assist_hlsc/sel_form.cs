@@ -3,12 +3,12 @@ namespace assist_hlsc {
     using System.Windows.Forms;
 
     /// <summary>
-    /// Two-button question. result_ptr_ptr is 1 after YES, 0 after NO, and the value given to the
+    /// Two-button question. sel_result is 1 after YES, 0 after NO, and the value given to the
     /// constructor when the dialog is closed without a button.
     /// </summary>
     public class sel_form : System.Windows.Forms.Form {
 
-        public Int32 result_ptr_ptr;
+        public Int32 sel_result;
 
         private System.Windows.Forms.Label msg_label;
         private System.Windows.Forms.Button yes_btn;
@@ -21,7 +21,7 @@ namespace assist_hlsc {
             msg_label.Text = msg_in;
             yes_btn.Text = yes_in;
             no_btn.Text = no_in;
-            result_ptr_ptr = result_in;
+            sel_result = result_in;
         }
 
         private void InitializeComponent()
@@ -71,13 +71,13 @@ namespace assist_hlsc {
 
         private void yes_btn_Click(object sender, EventArgs e)
         {
-            result_ptr_ptr = 1;
+            sel_result = 1;
             Close();
         }
 
         private void no_btn_Click(object sender, EventArgs e)
         {
-            result_ptr_ptr = 0;
+            sel_result = 0;
             Close();
         }
     }
