@@ -107,23 +107,18 @@ namespace assist_hlsc {
 
         public void add_board_to_list(string string_in, HLSB_TMP_CTRL hlsb_ctrl)
         {
-            String selection_list_string = null;
-            selection_list_string = null;
-
             // For example, board_name "X" with string_in "3" gives "X ID3".
-            selection_list_string = hlsb_ctrl.board_name + " ID" + string_in;
+            String selection_list_string = hlsb_ctrl.board_name + " ID" + string_in;
             board_sel_list.Items.Add(selection_list_string);
         }
         public void add_nfs_cunet_form()
         {
-            HLSB_TMP_CTRL sel_ctrl = null;
-            uint list_sel_index = (uint)0;
+            uint list_sel_index = 0;
             sel_form temp_sel_form = null;
             Form temp_form = null;
             HLSB_TMP_CTRL temp_ctrl_ptr = null;
             HLSB_TMP_CTRL sub_ctrl_ptr = null;
             Form temp_form2 = null;
-            sub_ctrl_ptr = null;
 
 
             // -1 means nothing is selected. Past this guard the index is non-negative, so the uint
@@ -139,11 +134,8 @@ namespace assist_hlsc {
             // order as the items were added.
             int temp_board_seqno = board_seq_list[list_sel_index];
 
-            uint temp_board_id = board_id_list[list_sel_index];
-
             uint temp_board_type = board_type_list[list_sel_index];
 
-            temp_ctrl_ptr = null;
             // 0 is USB, 1 NFS, 2 PCI, 3 PCIE and 4 PCI2. Any other type falls back to the RAM
             // controller.
             switch (temp_board_type)
@@ -175,12 +167,11 @@ namespace assist_hlsc {
 
             // The sequence number must be set before the handle is reopened, so that init_hndl and
             // chk_envi act on the chosen board.
-            temp_ctrl_ptr.set_seq_id((int)temp_board_seqno);
+            temp_ctrl_ptr.set_seq_id(temp_board_seqno);
             temp_ctrl_ptr.close_hndl();
             temp_ctrl_ptr.init_hndl();
             temp_ctrl_ptr.chk_envi();
 
-            temp_sel_form = null;
             if (gui_lang == 1)
             {
                 temp_sel_form = new sel_form("ASSIST-HLS",
@@ -197,8 +188,6 @@ namespace assist_hlsc {
             }
             // The network is started whatever the dialog answer was.
             temp_ctrl_ptr.strt_net();
-            temp_form = null;
-            temp_form2 = null;
             // Type 4 carries two chips. Each chip gets its own window and its own controller, and
             // both use the same dialog answer.
             if (temp_board_type == 4)
@@ -209,15 +198,13 @@ namespace assist_hlsc {
                 temp_form = start_main_window(temp_ctrl_ptr, gui_lang, get_board_sel_num(),
                     temp_ctrl_ptr.board_name, 1, temp_sel_form.sel_result, null);
 
-                sub_ctrl_ptr = null;
-
                 // A separate controller for chip 2, so that the two windows never share chip
                 // selection or state with pci2_ctrl.
                 sub_ctrl_ptr = new HLSB_PCI2_CTRL(gui_lang);
                 sub_ctrl_ptr.sel_chip(2); // サブチップを使用する
                 // The device handle opened above is shared by both chips' controllers; chip 2 takes
                 // the other opening steps itself.
-                sub_ctrl_ptr.set_seq_id((int)temp_board_seqno);
+                sub_ctrl_ptr.set_seq_id(temp_board_seqno);
                 sub_ctrl_ptr.chk_envi();
                 sub_ctrl_ptr.strt_net();
                 // The chip 1 window is passed as parent. Its winparent is then pointed back at the
@@ -257,8 +244,7 @@ namespace assist_hlsc {
         public byte get_board_sel_num()
         {
             // Needs a selection, because index -1 throws here.
-            var temp_ret = board_id_list[board_sel_list.SelectedIndex];
-            return temp_ret;
+            return board_id_list[board_sel_list.SelectedIndex];
         }
         public System.Windows.Forms.Form start_main_window(HLSB_TMP_CTRL sel_ctrl,
             uint gui_lang, uint board_id_in, string board_name,
@@ -302,13 +288,7 @@ namespace assist_hlsc {
                 {
                     if (components != null)
                     {
-                        var temp_components = components;
-                        {
-                            if (temp_components != null)
-                            {
-                                temp_components.Dispose();
-                            }
-                        }
+                        components.Dispose();
                     }
                     // Zero means the dialog closed without opening a monitoring window, so the
                     // whole application exits.
@@ -330,9 +310,8 @@ namespace assist_hlsc {
 
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = null;
             this.components = new System.ComponentModel.Container();
-            resources = new System.ComponentModel.ComponentResourceManager(typeof(nfs_hls_select));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(nfs_hls_select));
             this.board_sel_label = new System.Windows.Forms.Label();
             this.board_sel_list = new System.Windows.Forms.ListBox();
             this.lang_label = new System.Windows.Forms.GroupBox();
