@@ -59,7 +59,7 @@ public unsafe class HLSB_NFS_CTRL : HLSB_TMP_CTRL {
 
 	//ライブラリバージョン取得
 	public override void chk_envi() {
-		dll_version = (int)NFS_HlsGetVersion();
+		dll_version = NFS_HlsGetVersion();
 	}
 
 	//レジスター読み込み

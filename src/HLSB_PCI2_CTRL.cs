@@ -59,7 +59,7 @@ public unsafe class HLSB_PCI2_CTRL : HLSB_TMP_CTRL {
 
 	//ライブラリバージョン取得
 	public override void chk_envi() {
-		dll_version = (int)PCI2_HlsGetVersion();
+		dll_version = PCI2_HlsGetVersion();
 	}
 
 	//レジスター読み込み

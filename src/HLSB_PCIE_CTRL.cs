@@ -57,7 +57,7 @@ public unsafe class HLSB_PCIE_CTRL : HLSB_TMP_CTRL {
 
 	//ライブラリバージョン取得
 	public override void chk_envi() {
-		dll_version = (int)PCIE_HlsGetVersion();
+		dll_version = PCIE_HlsGetVersion();
 	}
 
 	//レジスター読み込み

@@ -80,11 +80,9 @@ public unsafe class HLSB_PCI_CTRL : HLSB_TMP_CTRL {
 
 	//遠隔入出力モジュール情報取得
 	public override unsafe int board_chk(byte *board_count, byte*board_id_list) {
-		int err_rtn = 1;
-
 		// The library's result is returned unchanged. The caller's buffers receive the count and
 		// the ID list.
-		err_rtn = PCI_HlsSearchBoard(board_count, board_id_list);
+		int err_rtn = PCI_HlsSearchBoard(board_count, board_id_list);
 
 		return err_rtn;
 	}
@@ -92,7 +90,7 @@ public unsafe class HLSB_PCI_CTRL : HLSB_TMP_CTRL {
 	//ライブラリ・ファームウェアバージョン取得
 	public override void chk_envi() {
 		// Only the library version is read here; fw_version is left unchanged on this board.
-		dll_version = (int)PCI_HlsGetVersion();
+		dll_version = PCI_HlsGetVersion();
 	}
 
 	//チャンネル制御レジスターデータのセット
@@ -211,9 +209,7 @@ public unsafe class HLSB_PCI_CTRL : HLSB_TMP_CTRL {
 
 	//動作中エラーチェック
 	public override uint get_last_error(){
-		uint last_error;
-		last_error = PCI_HlsGetLastError();
-		return last_error;
+		return PCI_HlsGetLastError();
 	}
 
 	//プログラムモジュールのリセット

@@ -63,9 +63,7 @@ public class HLSB_RAM_CTRL : HLSB_TMP_CTRL {
 	//動作中エラーチェック
 	public override uint get_last_error(){
 		// Always reports 0xFF.
-		uint last_error=0xFF;
-
-		return last_error;
+		return 0xFF;
 	}
 
 	//プログラムモジュールのリセット
@@ -73,16 +71,16 @@ public class HLSB_RAM_CTRL : HLSB_TMP_CTRL {
 
 		// Not overridden here, so register access goes through the base class. Status is cleared
 		// by writing 0xFFFF to 0x0586.
-		uint err_rtn = (uint)this.set_reg_sts(0x0586, 0xFFFF);
+		int err_rtn = this.set_reg_sts(0x0586, 0xFFFF);
 
-		return (int)err_rtn;
+		return err_rtn;
 	}
 
 	//内部ステータス情報取得
 	public override unsafe int get_int_sts(ushort* rslt_data) {
 		// Status is read back from the same register 0x0586.
-		uint err_rtn = (uint)get_reg_sts(0x0586, rslt_data);
-		return (int)err_rtn;
+		int err_rtn = get_reg_sts(0x0586, rslt_data);
+		return err_rtn;
 	}
 	//ボードリセット
 	public override int rst_board() {

@@ -79,16 +79,14 @@ public unsafe class HLSB_USB_CTRL : HLSB_TMP_CTRL {
 
 	//遠隔入出力モジュール情報取得
 	public override unsafe int board_chk(byte *board_count, byte*board_id_list) {
-		int err_rtn = 1;
-
-		err_rtn = HlsSearchBoard(board_count, board_id_list);
+		int err_rtn = HlsSearchBoard(board_count, board_id_list);
 
 		return err_rtn;
 	}
 
 	//ライブラリ・ファームウェアバージョン取得
 	public override unsafe void chk_envi() {
-		dll_version = (int)HlsGetVersion();
+		dll_version = HlsGetVersion();
 		// The firmware query uses dev_hndl, so init_hndl must run before chk_envi.
 		fw_version  = HlsGetFirmwareVersion(dev_hndl);
 	}
@@ -210,24 +208,22 @@ public unsafe class HLSB_USB_CTRL : HLSB_TMP_CTRL {
 
 	//動作中エラーチェック
 	public override uint get_last_error(){
-		uint last_error;
-		last_error = HlsGetLastError();
-		return last_error;
+		return HlsGetLastError();
 	}
 
 	//プログラムモジュールのリセット
 	public override int set_int_sts() {
 
 		// Unlike the PCI board, status is cleared by writing 0xFFFF to register 0x0586 directly.
-		uint err_rtn = (uint)this.set_reg_sts(0x0586, 0xFFFF);
+		int err_rtn = this.set_reg_sts(0x0586, 0xFFFF);
 
-		return (int)err_rtn;
+		return err_rtn;
 	}
 
 	//内部ステータス情報取得
 	public override unsafe int get_int_sts(ushort* rslt_data) {
-		uint err_rtn = (uint)get_reg_sts(0x0586, rslt_data);
-		return (int)err_rtn;
+		int err_rtn = get_reg_sts(0x0586, rslt_data);
+		return err_rtn;
 	}
 	//ボードリセット
 	public override unsafe int rst_board() {
